@@ -1,0 +1,126 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+
+namespace BlendSync
+{
+    public partial class FormBlendSync : Form
+    {
+        private static int CompareFiles(FileInfo f1, FileInfo f2) => f1.Name.CompareTo(f2.Name);
+
+        private sealed class GridUpdateState
+        {
+            public FormBlendSync Owner;
+            public string Particuler;
+
+            public void ProcessStatusUpdate()
+            {
+                if (Owner.dgvStatus.Rows.Count > 0)
+                {
+                    Owner.dgvStatus.Rows[Owner.dgvStatus.Rows.Count - 1].Cells["gtxtStatus"].Value = "Complete";
+                }
+
+                Owner.dgvStatus.Rows.Add();
+                Owner.dgvStatus.Rows[Owner.dgvStatus.Rows.Count - 1].Cells["gtxtParticular"].Value = Particuler;
+                Owner.dgvStatus.Rows[Owner.dgvStatus.Rows.Count - 1].Cells["gtxtStatus"].Value = "Process";
+            }
+        }
+    }
+
+    public class clConn
+    {
+        private SqlConnection cn;
+        private SqlCommand cmd;
+        private SqlDataAdapter adp;
+
+        public DataTable getdata(string str)
+        {
+            DataTable result = new DataTable();
+            try
+            {
+                string connStr = GetConnStr();
+                if (connStr != "Error")
+                {
+                    cn = new SqlConnection(connStr);
+                    cmd = new SqlCommand(str, cn);
+                    if (cn.State == ConnectionState.Open)
+                        cn.Dispose();
+
+                    cn.Open();
+                    cmd.CommandTimeout = 800;
+                    adp.SelectCommand = cmd;
+                    adp.Fill(result);
+                    cn.Dispose();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return result;
+        }
+
+        public int insert_update_delete(string str)
+        {
+            try
+            {
+                int result = 0;
+                string connStr = GetConnStr();
+                if (connStr != "Error")
+                {
+                    cn = new SqlConnection(connStr);
+                    cmd = new SqlCommand(str, cn);
+                    if (cn.State == ConnectionState.Open)
+                        cn.Dispose();
+
+                    cn.Open();
+                    cmd.CommandTimeout = 800;
+                    result = cmd.ExecuteNonQuery();
+                    cn.Dispose();
+                }
+                return result;
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
+
+        private string GetConnStr()
+        {
+            string result = "";
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://blendsync-config.example/blendSync/GetCFISI.html");
+                request.Method = "GET";
+                request.UserAgent = "Technet";
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                if (response.StatusCode == HttpStatusCode.OK)
+                {
+                    StreamReader reader = new StreamReader(response.GetResponseStream());
+                    result = reader.ReadToEnd();
+                    reader.Dispose();
+                    string[] array = result.Split(new char[1] { '\r' });
+                    return array[0].Trim();
+                }
+                return "Error";
+            }
+            catch (Exception)
+            {
+                return "Error";
+            }
+        }
+
+        public clConn()
+        {
+            cmd = new SqlCommand();
+            adp = new SqlDataAdapter();
+        }
+    }
+
+    public class Helper
+    {
+    }
+}
