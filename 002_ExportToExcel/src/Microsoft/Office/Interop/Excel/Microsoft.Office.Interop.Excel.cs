@@ -197,6 +197,67 @@ namespace Microsoft.Office.Interop.Excel
          [DispId(258)]
          get;
       }
+      [DispId(117)]
+      [LCIDConversion(0)]
+      void Delete();
+   }
+   
+   /// <summary>
+   /// new Application() creates the CoClass; with no COM here that is the managed stand-in in
+   /// stubs/Excel.
+   /// </summary>
+   [ComImport]
+   [Guid("000208D5-0000-0000-C000-000000000046")]
+   [TypeIdentifier]
+   [CoClass(typeof(ApplicationClass))]
+   public interface Application
+   {
+      Workbooks Workbooks
+      {
+         [return: MarshalAs(UnmanagedType.Interface)]
+         [DispId(572)]
+         get;
+      }
+      bool Visible
+      {
+         [LCIDConversion(0)]
+         [DispId(558)]
+         get;
+         [LCIDConversion(0)]
+         [DispId(558)]
+         [param: In]
+         set;
+      }
+      [DispId(302)]
+      void Quit();
+   }
+   
+   [ComImport]
+   [Guid("000208DA-0000-0000-C000-000000000046")]
+   [TypeIdentifier]
+   public interface Workbook : _Workbook
+   {
+   }
+   
+   [ComImport]
+   [Guid("000208D8-0000-0000-C000-000000000046")]
+   [TypeIdentifier]
+   public interface Worksheet : _Worksheet
+   {
+   }
+   
+   [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlFileFormat")]
+   public enum XlFileFormat
+   {
+      xlWorkbookNormal = -4143
+   }
+   
+   [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSaveAsAccessMode")]
+   public enum XlSaveAsAccessMode
+   {
+      xlExclusive = 3,
+      xlNoChange = 1,
+      xlShared = 2
    }
    
 }
