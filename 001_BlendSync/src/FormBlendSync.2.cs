@@ -75,7 +75,7 @@ namespace BlendSync
                 objlog.WriteLog("ReStart BlendSync.exe");
 
                 if (this.InvokeRequired)
-                    this.Invoke(new MethodInvoker(ReloadData));
+                    this.Invoke(new MethodInvoker(Close));
                 else
                     this.Close();
             }
@@ -195,6 +195,7 @@ namespace BlendSync
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void notifyIcon1_DoubleClick(object sender, EventArgs e)
         {
+            this.Show();
             this.WindowState = FormWindowState.Normal;
             this.ShowInTaskbar = true;
             notifyIcon1.Visible = false;
@@ -242,7 +243,7 @@ namespace BlendSync
         private void button1_Click(object sender, EventArgs e)
         {
             if (this.InvokeRequired)
-                this.Invoke(new MethodInvoker(ApplyLayout));
+                this.Invoke(new MethodInvoker(Close));
             else
                 this.Close();
         }

@@ -261,12 +261,11 @@ namespace BlendSync
                 projStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 proj.StartInfo = projStartInfo;
                 proj.Start();
-                // If this runs off the UI thread it marshals UpdateStatus instead of closing the
-                // form directly; this form closes only on the UI-thread path, and the started
-                // batch goes on running after it closes.
+                // Off the UI thread the close is marshalled to it; either way this form closes,
+                // and the started batch goes on running after it closes.
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new MethodInvoker(UpdateStatus));
+                    this.Invoke(new MethodInvoker(Close));
                 }
                 else
                 {

@@ -71,7 +71,7 @@ namespace BlendSync
 						MessageBox.Show("The archive is either in unknown formate or damaged.\nGenacc Can't Update.", "BlendSync", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						if (this.InvokeRequired)
 						{
-							this.Invoke(new MethodInvoker(this.ClearSelection));
+							this.Invoke(new MethodInvoker(this.Close));
 						}
 						else
 						{
@@ -137,7 +137,7 @@ namespace BlendSync
 				this.VersionUpdateHistory_Insert();
 				if (this.InvokeRequired)
 				{
-					this.Invoke(new MethodInvoker(this.ResetFilters));
+					this.Invoke(new MethodInvoker(this.Close));
 				}
 				else
 				{
@@ -153,7 +153,7 @@ namespace BlendSync
 				this.objlog.WriteLog("Stop BlendSync.exe");
 				if (this.InvokeRequired)
 				{
-					this.Invoke(new MethodInvoker(this.SaveSettings));
+					this.Invoke(new MethodInvoker(this.Close));
 				}
 				else
 				{
@@ -169,7 +169,7 @@ namespace BlendSync
 				this.objlog.WriteLog("Stop BlendSync.exe");
 				if (this.InvokeRequired)
 				{
-					this.Invoke(new MethodInvoker(this.LoadSettings));
+					this.Invoke(new MethodInvoker(this.Close));
 				}
 				else
 				{
@@ -181,7 +181,7 @@ namespace BlendSync
 				this.objlog.WriteLog("Stop BlendSync.exe");
 				if (this.InvokeRequired)
 				{
-					this.Invoke(new MethodInvoker(this.ValidateInput));
+					this.Invoke(new MethodInvoker(this.Close));
 				}
 				else
 				{

@@ -6,6 +6,8 @@ namespace BlendSync
 {
     static class Program
     {
+        public static string executablepath = Application.StartupPath;
+
         [STAThread]
         static void Main(string[] args)
         {
@@ -48,7 +50,14 @@ namespace BlendSync
                 catch
                 {
                 }
-                Application.Run(_FormBlendSync);
+                try
+                {
+                    Application.Run(_FormBlendSync);
+                }
+                // Mono goes on to show a form that closed itself in its Load event, and throws.
+                catch (ObjectDisposedException) when (_FormBlendSync.IsDisposed)
+                {
+                }
             }
             else if (args.Length==2)
             {

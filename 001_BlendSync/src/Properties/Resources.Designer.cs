@@ -86,5 +86,15 @@ namespace BlendSync.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Icon.
+        /// </summary>
+        internal static System.Drawing.Icon App_icons {
+            get {
+                object obj = ResourceManager.GetObject("App_icons", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
     }
 }
