@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using BlendSync;
@@ -17,49 +15,13 @@ public class BlendSyncTests
     static readonly string UpdateFolder = Path.Combine(Application.StartupPath, "BlendTemp", "Shop", DateTime.Now.ToString("yyyyMMdd"), "VerUpdate");
     static readonly string[] Args = { "Data#Source=.;Initial#Catalog=Shop", "No", "Shop", "1.0.0.0", "2024/01/01", "/opt/Shop", "Shop" };
 
-    static bool inChild;
-    const string Passed = "BlendSync test passed";
-
-    // BlendSync takes its folder from the command line (Application.StartupPath), so each test runs in a
-    // process of its own, this assembly started from the test output folder beside BlendSync.exe.
-    public static int Main(string[] args)
+    static BlendSyncTests()
     {
-        inChild = true;
+        if (!ChildProcess.InChild)
+            return;
         // The update server stand-in, reached as the proxy of http://updates.example/ as http_proxy does.
         int port = ((IPEndPoint)UpdateServer.Start(0, Site).LocalEndpoint).Port;
         WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
-        try
-        {
-            typeof(BlendSyncTests).GetMethod(args[0]).Invoke(new BlendSyncTests(), null);
-            Console.WriteLine(Passed);
-        }
-        catch (TargetInvocationException e)
-        {
-            Console.WriteLine(e.InnerException);
-        }
-        // The exit code is not the verdict: Mono's tray icon may crash the process as it ends, once a balloon was shown.
-        return 0;
-    }
-
-    // In the test host: runs the calling test in its own process and returns true.
-    static bool RanInChild([CallerMemberName] string test = null)
-    {
-        if (inChild)
-            return false;
-        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.exe") + "\" " + test)
-        {
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true
-        };
-        using (Process child = Process.Start(start))
-        {
-            child.BeginErrorReadLine();
-            string output = child.StandardOutput.ReadToEnd();
-            child.WaitForExit();
-            Assert.True(output.Contains(Passed), output);
-        }
-        return true;
     }
 
     // The server's settings files; what an earlier run left in the program folder is cleared.
@@ -77,32 +39,7 @@ public class BlendSyncTests
     // Runs BlendSync's Main; each form that comes up on top is handed once to onForm.
     static void Run(string[] args, Action<Form> onForm)
     {
-        HashSet<Form> seen = new HashSet<Form>();
-        Exception failure = null;
-        Stopwatch watch = Stopwatch.StartNew();
-        using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
-        {
-            timer.Tick += delegate
-            {
-                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Assembly == typeof(FormBlendSync).Assembly);
-                try
-                {
-                    if (watch.Elapsed.TotalSeconds > 30)
-                        throw new TimeoutException("BlendSync did not end");
-                    if (top != null && top.Visible && seen.Add(top))
-                        onForm(top);
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                    Application.Exit();
-                }
-            };
-            timer.Start();
-            typeof(FormBlendSync).Assembly.EntryPoint.Invoke(null, new object[] { args });
-        }
-        if (failure != null)
-            throw failure;
+        ChildProcess.WithForms(() => typeof(FormBlendSync).Assembly.EntryPoint.Invoke(null, new object[] { args }), onForm);
     }
 
     static void Click(Form form, string button)
@@ -123,7 +60,7 @@ public class BlendSyncTests
     [Fact]
     public void SevenArgumentStartWithNoUpdateShowsItsStepsAndStaysInTheTray()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0");
         string[] rows = null;
@@ -145,7 +82,7 @@ public class BlendSyncTests
     [Fact]
     public void NewerBlendSyncIsDownloadedAndItsRestartWritten()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("9.0.0.0", "1.0.0.0");
         File.WriteAllText(Path.Combine(Site, "BlendSync", "BlendSync.exe"), "new BlendSync");
@@ -158,7 +95,7 @@ public class BlendSyncTests
     [Fact]
     public void NewerReleaseDateOfTheSameVersionAsksToDownloadIt()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0", appDate: "20240102");
         frmAlerts alert = null;
@@ -176,7 +113,7 @@ public class BlendSyncTests
     [Fact]
     public void YesDownloadsTheNewVersionThenAsksToInstallIt()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.1");
         File.WriteAllBytes(Path.Combine(Site, "Shop", "VersionUpdate.zip"), Enumerable.Range(0, 300000).Select(i => (byte)i).ToArray());
@@ -197,7 +134,7 @@ public class BlendSyncTests
     [Fact]
     public void DecliningTheNewVersionWritesNotdownloadAndCloses()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.1");
         Run(Args, form => Click(form, "btnNo"));
@@ -207,7 +144,7 @@ public class BlendSyncTests
     [Fact]
     public void ForceFullAsksEvenForTheSameVersion()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0");
         bool asked = false;
@@ -222,7 +159,7 @@ public class BlendSyncTests
     [Fact]
     public void TwoArgumentStartDownloadsTheProgramAndStartsIt()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0");
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MgtLogExample.exe"), Path.Combine(Site, "Shop", "Support.exe"), true);
@@ -247,7 +184,7 @@ public class BlendSyncTests
     [Fact]
     public void HideGoesToTheTrayAndDoubleClickingTheIconRestores()
     {
-        if (RanInChild())
+        if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0");
         bool hidden = false, restored = false;

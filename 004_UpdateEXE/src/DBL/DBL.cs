@@ -21,11 +21,13 @@ namespace DBL
         {
             if (connectionString == null)
             {
-                ConfigurationManager.RefreshSection("appSettings");
-                connectionString = "Data Source=" + ConfigurationManager.AppSettings["DBServer"]
-                    + ";Initial Catalog=" + ConfigurationManager.AppSettings["DBName"]
-                    + ";User ID=" + ConfigurationManager.AppSettings["DBUser"]
-                    + ";Password=" + ConfigurationManager.AppSettings["DBPassword"];
+                // Opened from the file, not from ConfigurationManager.AppSettings, which may hold the keys
+                // as they were before the rename.
+                KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings;
+                connectionString = "Data Source=" + settings["DBServer"].Value
+                    + ";Initial Catalog=" + settings["DBName"].Value
+                    + ";User ID=" + settings["DBUser"].Value
+                    + ";Password=" + settings["DBPassword"].Value;
             }
             return new SqlConnection(connectionString);
         }
