@@ -161,4 +161,40 @@ public class UpdateExeRunTests
             Assert.Empty(AppliedUpdates());
         });
     }
+
+    [Fact]
+    public void AFileThatCannotBeCopiedIsReportedAndNotRecorded()
+    {
+        if (ChildProcess.Ran(GetType()))
+            return;
+        WithDatabase(Pc + "INSERT INTO VersionMaster (Version, SourcePath, [Date]) VALUES ('1.0.0.0', 'RELEASE/Shop.exe', '2024-01-01')\nGO\n"
+            + "INSERT INTO UpdateMaster (FileName, UpdateDate) VALUES ('Notes.txt', '2024-02-01')", () =>
+        {
+            // A folder where the file goes: the copy fails.
+            Directory.CreateDirectory(Path.Combine(Here, "Notes.txt"));
+            try
+            {
+                Assert.DoesNotContain("Version Updated Successfully ... ", RunUpdateExe());
+                Assert.Empty(AppliedUpdates());
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(Here, "Notes.txt"));
+            }
+        });
+    }
+
+    [Fact]
+    public void AnOlderUpdaterInTheReleaseIsNotCopiedOverThisOne()
+    {
+        if (ChildProcess.Ran(GetType()))
+            return;
+        WithDatabase(Pc + "INSERT INTO VersionMaster (Version, SourcePath, [Date]) VALUES ('1.0.0.0', 'RELEASE/Shop.exe', '2024-01-01')", () =>
+        {
+            // 0.9.9.99 is older than this UpdateEXE's 1.0.0.0, though its digits make the larger number.
+            new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = Path.Combine(Release, "UpdateEXE.exe") },
+                "[assembly: System.Reflection.AssemblyFileVersion(\"0.9.9.99\")]");
+            Assert.Equal(new[] { "Version Updated Successfully ... " }, RunUpdateExe());
+        });
+    }
 }

@@ -22,7 +22,7 @@ public class UpdateExeTests
     public void LoadRenamesTheOldSettingsAndAddsConnstate()
     {
         string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-        File.WriteAllText(config, "<configuration><appSettings>"
+        File.WriteAllText(config, "<configuration><!-- settings --><appSettings>"
             + "<add key=\"ServerName\" value=\"srv\" /><add key=\"DataBaseName\" value=\"db\" />"
             + "<add key=\"UserId\" value=\"usr\" /><add key=\"Password\" value=\"pwd\" />"
             + "</appSettings></configuration>");

@@ -31,8 +31,8 @@ namespace UpdateEXE
             System.Collections.IEnumerator ienum = doc.DocumentElement.GetEnumerator();
             while (ienum.MoveNext())
             {
-                XmlElement curr_element = (XmlElement)ienum.Current;
-                if (curr_element.Name == "appSettings")
+                XmlElement curr_element = ienum.Current as XmlElement;
+                if (curr_element != null && curr_element.Name == "appSettings")
                 {
                     foreach (XmlNode node in curr_element.ChildNodes)
                     {
@@ -99,7 +99,7 @@ namespace UpdateEXE
 
                 writer.WriteLine("ping 127.0.0.1 -n 10 > nul " +
                  "\n echo off \n " +
-                 "cd " + strDestinationPath);
+                 "cd /d " + strDestinationPath);
                 writer.WriteLine("start updateEXE.exe ");
 
                 writer.Close();
@@ -158,14 +158,7 @@ namespace UpdateEXE
                 else
                 {
                     
-                    try
-                    {
-                        Copy(sourceDirName + "\\" + file.Name, destDirName + "\\" + file.Name);
-                    }
-                    catch
-                    {
-
-                    }
+                    Copy(sourceDirName + "\\" + file.Name, destDirName + "\\" + file.Name);
                 }
             }
 
@@ -183,15 +176,7 @@ namespace UpdateEXE
                     else
                     {
 
-                        try
-                        {
-
-                            DirectoryCopy(subdir.FullName, temppath, copySubDirs);
-                        }
-                        catch
-                        {
-
-                        }
+                        DirectoryCopy(subdir.FullName, temppath, copySubDirs);
                     }
                 }
             }
@@ -283,8 +268,8 @@ namespace UpdateEXE
                 {
                     FileVersionInfo localversion = FileVersionInfo.GetVersionInfo(Application.StartupPath + "\\" + strSourceExe);
 
-                    double currentversion = double.Parse(localversion.FileVersion.ToString().Replace(".", "").Trim());
-                    double updateversion = double.Parse(dtversion.Rows[0]["Version"].ToString().Replace(".", "").Trim());
+                    Version currentversion = new Version(localversion.FileVersion.ToString().Trim());
+                    Version updateversion = new Version(dtversion.Rows[0]["Version"].ToString().Trim());
 
                     string strTemp = Path.GetFileNameWithoutExtension(dtversion.Rows[0]["SourcePath"].ToString());
 
@@ -299,12 +284,12 @@ namespace UpdateEXE
                     string strCopyDestination = Application.StartupPath;
 
                     FileVersionInfo versionExe;
-                    double updateExeversion = 0, currentExeversion = 0;
+                    Version updateExeversion = new Version(0, 0), currentExeversion = new Version(0, 0);
                     try
                     {
                         versionExe = FileVersionInfo.GetVersionInfo(Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString()) + "\\" + ProductName + ".exe");
-                        updateExeversion = Convert.ToDouble(versionExe.FileVersion.ToString().Replace(".", "").Trim());
-                        currentExeversion = Convert.ToDouble(ProductVersion.ToString().Replace(".", "").Trim());
+                        updateExeversion = new Version(versionExe.FileVersion.ToString().Trim());
+                        currentExeversion = new Version(ProductVersion.ToString().Trim());
                     }
                     catch
                     {
@@ -313,6 +298,7 @@ namespace UpdateEXE
                     if (currentExeversion < updateExeversion)
                     {
                        ReplaceExe(Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString()));
+                       return;
                     }
                     if (currentversion < updateversion || currentfiledatetime < updatefiledatetime)
                     {
