@@ -34,6 +34,20 @@ public class ExportToExcelTests
     }
 
     [Fact]
+    public void ANewWorkbookOfOneSheetExportsToo()
+    {
+        Microsoft.Office.Interop.Excel.ApplicationClass.SheetsInNewWorkbook = 1;
+        try
+        {
+            Assert.Equal(new[] { "C0", "0.0" }, Saved(Table(1, 1)));
+        }
+        finally
+        {
+            Microsoft.Office.Interop.Excel.ApplicationClass.SheetsInNewWorkbook = 3;
+        }
+    }
+
+    [Fact]
     public void MoreThan26ColumnsKeepsEveryColumn()
     {
         string[] lines = Saved(Table(30, 2));
@@ -47,6 +61,8 @@ public class ExportToExcelTests
     public void FailingExportReturnsFalse()
     {
         string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "out.xls");
+        int running = Microsoft.Office.Interop.Excel.ApplicationClass.Running;
         Assert.False(new ExportToExcel.ExportToExcel().ExportToExcelfile(Table(3, 3), path));
+        Assert.Equal(running, Microsoft.Office.Interop.Excel.ApplicationClass.Running);
     }
 }

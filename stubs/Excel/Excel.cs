@@ -26,7 +26,11 @@ namespace Microsoft.Office.Interop.Excel
                   foreach (string line in book.Sheets.Active.Lines()) Console.WriteLine(line);
          }
       }
-      public void Quit() { }
+      // Excel's setting of how many sheets a new workbook has; Running counts the instances not yet quit.
+      public static int SheetsInNewWorkbook = 3;
+      public static int Running;
+      public ApplicationClass() { Running++; }
+      public void Quit() { Running--; }
    }
 
    public class WorkbooksClass : Workbooks
@@ -49,13 +53,13 @@ namespace Microsoft.Office.Interop.Excel
       public void Close(object SaveChanges, object Filename, object RouteWorkbook) { }
    }
 
-   // A new workbook has three sheets, as by Excel's default before 2013; Add makes the new sheet the active one.
+   // A new workbook has SheetsInNewWorkbook sheets; Add makes the new sheet the active one.
    public class SheetsClass : Sheets
    {
       public readonly List<WorksheetClass> List = new List<WorksheetClass>();
       public WorksheetClass Active;
       private int made;
-      public SheetsClass() { for (int i = 0; i < 3; i++) List.Add(New()); Active = List[0]; }
+      public SheetsClass() { for (int i = 0; i < ApplicationClass.SheetsInNewWorkbook; i++) List.Add(New()); Active = List[0]; }
       private WorksheetClass New() { return new WorksheetClass(this) { Name = "Sheet" + ++made }; }
       // One worksheet, before Before, as the code calls it.
       public object Add(object Before, object After, object Count, object Type)
@@ -79,6 +83,8 @@ namespace Microsoft.Office.Interop.Excel
       public string Name { get; set; }
       public void Delete()
       {
+         if (sheets.List.Count == 1)
+            throw new InvalidOperationException("The last sheet of a workbook can't be deleted.");
          sheets.List.Remove(this);
          if (sheets.Active == this) sheets.Active = sheets.List[0];
       }

@@ -26,11 +26,13 @@ namespace ExportToExcel
      String SavePath)
       {
          bool flag = false;
+         Excel.Application myexcel = null;
+         Excel.Workbook wBook = null;
          try
          {
-            Excel.Application myexcel =
+            myexcel =
                  new Excel.Application();
-            Excel.Workbook wBook = myexcel.Workbooks.Add(
+            wBook = myexcel.Workbooks.Add(
                    System.Reflection.Missing.Value);
 
             int idx = 0;
@@ -65,15 +67,14 @@ namespace ExportToExcel
             // "AD".
             ExcelColumns += alphabet.Substring(((dt.Columns.Count - 1) % columnIndex), 1);
 
-            ((dynamic)wBook.Sheets.get__Default(1)).Delete();
-
-            // The first sheet was just deleted, so index 1 is whatever sheet now comes first and
-            // the new one goes before it.
+            // The new sheet goes before the first one, which is deleted once it is no longer the
+            // only sheet, so its name is free for the new one.
             var workSheet = (Excel.Worksheet)wBook.Sheets.Add(
                wBook.Sheets[++idx],
                System.Reflection.Missing.Value,
                1,
                Excel.XlSheetType.xlWorksheet);
+            ((dynamic)wBook.Sheets.get__Default(2)).Delete();
             workSheet.Name = "Sheet1";
 
             // The range height is the row count plus one for the header row: 3 data rows end at
@@ -124,9 +125,27 @@ namespace ExportToExcel
             flag = true;
          }
          catch
-         { }
-         // Any exception is swallowed and reported as false, and a partly built workbook or
-         // running instance is left as it was.
+         {
+            // The hidden instance is closed without saving and quit, so it does not keep running.
+            try
+            {
+               if (wBook != null)
+                  wBook.Close(false,
+                      System.Reflection.Missing.Value,
+                      System.Reflection.Missing.Value);
+            }
+            catch
+            { }
+            try
+            {
+               if (myexcel != null)
+                  myexcel.Quit();
+            }
+            catch
+            { }
+            releaseObject(myexcel);
+         }
+         // Any exception is reported as false.
          return flag;
       }
       private static void releaseObject(object obj)
