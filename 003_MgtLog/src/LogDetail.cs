@@ -37,11 +37,10 @@ namespace MgtLog
         }
         public void Log(string logMessage, TextWriter tw)
         {
-            // Parsing the short date and time strings back drops the seconds, so the [T] part
-            // always ends in :00. Both round trips depend on the current culture.
+            // The date's round trip depends on the current culture.
             DateTime Date = Convert.ToDateTime(DateTime.Now.ToShortDateString());
             string DateFormat = Date.ToString("[dd_MM_yyyy]");
-            DateTime Time = Convert.ToDateTime(DateTime.Now.ToShortTimeString());
+            DateTime Time = DateTime.Now;
             string TimeFormat = "[" + String.Format("{0:T}", Time) + "]";
             tw.WriteLine("{0} {1} {2}", DateFormat, TimeFormat, logMessage);
 
