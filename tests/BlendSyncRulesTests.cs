@@ -37,8 +37,9 @@ public class BlendSyncRulesTests
     }
 
     [Fact]
-    public void CompareVersionsComparesTheDigitsAsOneNumber()
+    public void CompareVersionsComparesPartByPart()
     {
+        Assert.Equal(-1, FormBlendSync.CompareVersions("1.10.0.0", "2.0.0.0"));
         Assert.Equal(1, FormBlendSync.CompareVersions("1.0.0.1", "1.0.0.0"));
         Assert.Equal(0, FormBlendSync.CompareVersions(" 1.0.0.0", "1.0.0.0"));
         Assert.Equal(-1, FormBlendSync.CompareVersions("1.0.0.0", "1.0.1.0"));

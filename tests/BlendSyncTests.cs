@@ -63,6 +63,9 @@ public class BlendSyncTests
         if (ChildProcess.Ran(GetType()))
             return;
         Serve("1.0.0.0", "1.0.0.0");
+        string[] made = { "batch.bat", "batch_a.bat", Path.Combine("CustomView", "sql_view.txt") };
+        foreach (string file in made)
+            File.Delete(Path.Combine(Application.StartupPath, file));
         string[] rows = null;
         bool inTray = false;
         Run(Args, form =>
@@ -77,6 +80,9 @@ public class BlendSyncTests
         Assert.True(File.Exists(Path.Combine(UpdateFolder, "BlendSync_V001.ini")));
         Assert.Equal("start", AppStatus());
         Assert.Contains("No New Version Available.", File.ReadAllText(Path.Combine(Application.StartupPath, "MLF.txt")));
+        // The files made at the start are closed again: they can be written.
+        foreach (string file in made)
+            new StreamWriter(Path.Combine(Application.StartupPath, file)).Close();
     }
 
     [Fact]
@@ -129,6 +135,45 @@ public class BlendSyncTests
         Assert.Equal(new[] { "A new version Available.", "A new version is already downloaded" }, titles);
         Assert.Equal(File.ReadAllBytes(Path.Combine(Site, "Shop", "VersionUpdate.zip")), File.ReadAllBytes(Path.Combine(UpdateFolder, "VersionUpdate.zip")));
         Assert.Equal("notupdate", AppStatus());
+    }
+
+    [Fact]
+    public void AFailedDownloadKeepsTheStatusAndAsksNoMore()
+    {
+        if (ChildProcess.Ran(GetType()))
+            return;
+        Serve("1.0.0.0", "1.0.0.1");
+        int alerts = 0;
+        Run(Args, form =>
+        {
+            if (form is frmAlerts && ++alerts == 1)
+                Click(form, "btnYes");
+            else
+                form.Close();
+        });
+        Assert.Equal(1, alerts);
+        Assert.Equal("start", AppStatus());
+    }
+
+    [Fact]
+    public void YesAfterAnEarlierNotupdateInstallsAndStopsAtADamagedArchive()
+    {
+        if (ChildProcess.Ran(GetType()))
+            return;
+        Serve("1.0.0.0", "1.0.0.1");
+        Directory.CreateDirectory(UpdateFolder);
+        File.WriteAllText(Path.Combine(UpdateFolder, "BlendSync_P001.ini"), "[Main]\r\nStatus=notupdate\r\nVersion=1.0.0.1\r\nRDate=20240101\r\n");
+        Run(Args, form =>
+        {
+            if (form is frmAlerts)
+                Click(form, "btnYes");
+            else
+                form.Close();
+        });
+        string log = File.ReadAllText(Path.Combine(Application.StartupPath, "MLF.txt"));
+        Assert.Contains("Yes,Want to update.", log);
+        Assert.Contains("Extract Currepted.", log);
+        Assert.Equal("start", AppStatus());
     }
 
     [Fact]

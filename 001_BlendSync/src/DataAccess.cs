@@ -39,11 +39,12 @@ namespace BlendSync
             }
             catch (Exception)
             {
+                DataAccess.ConStats = false;
             }
         }
         /// <summary>
         /// Uses the passed connection string, not the static Con, and opens a fresh connection on
-        /// every call; a failing query throws and leaves that connection unclosed.
+        /// every call, closed again also when the query throws.
         /// </summary>
         public DataTable getdata(string str,string PR_Con)
         {
@@ -53,9 +54,15 @@ namespace BlendSync
             if (cn.State == ConnectionState.Open)
                 cn.Close();
             cn.Open();
-            this.adp.SelectCommand = this.cmd;
-            this.adp.Fill(dt);
-            cn.Close();
+            try
+            {
+                this.adp.SelectCommand = this.cmd;
+                this.adp.Fill(dt);
+            }
+            finally
+            {
+                cn.Close();
+            }
             return dt;
         }
         /// <summary>
@@ -71,8 +78,14 @@ namespace BlendSync
                 cn.Close();
 
             cn.Open();
-            num = this.cmd.ExecuteNonQuery();
-            cn.Close();
+            try
+            {
+                num = this.cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                cn.Close();
+            }
             return num;
         }
         public void GridAlterRow(DataGridView Grid)
@@ -133,7 +146,7 @@ namespace BlendSync
 
         public static string Con = "";
         public static bool ConStats = false;
-        public static string _CFISIFileLink = "http://updates.example/BlendSync/GetCFISI.html";
+        public static string _CFISIFileLink = "https://updates.example/BlendSync/GetCFISI.html";
         public static string Clientdetail_IniFilePath = (Application.StartupPath + "\\Clientdetail.ini");
         private SqlConnection cn;
         private SqlCommand cmd;

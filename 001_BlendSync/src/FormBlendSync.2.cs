@@ -45,7 +45,7 @@ namespace BlendSync
                                 "echo on \n" +
                                 " copy \"" + Source + "BlendSync.exe\" \"" + Destination + "\\BlendSync.exe\" /Y/Z  \n");
 
-                sw.WriteLine("ping 127.0.0.1 -n 10 > nul \n echo off \n cd " + Destination);
+                sw.WriteLine("ping 127.0.0.1 -n 10 > nul \n echo off \n cd /d " + Destination);
                 sw.WriteLine("start BlendSync.exe "
                                 + PR_Con.Replace(" ", "#").Replace("|", "~") + " "
                                 + PR_IsMDF + " "
@@ -97,10 +97,12 @@ namespace BlendSync
         {
             try
             {
-                WebClient client = new WebClient();
-                objlog.WriteLog(" Start Download " + Filename);
-                client.DownloadFile(new Uri(Addressurl), Filename);
-                objlog.WriteLog(Filename + " : Download Complete.");
+                using (WebClient client = new WebClient())
+                {
+                    objlog.WriteLog(" Start Download " + Filename);
+                    client.DownloadFile(new Uri(Addressurl), Filename);
+                    objlog.WriteLog(Filename + " : Download Complete.");
+                }
             }
             catch (Exception)
             {
@@ -142,8 +144,8 @@ namespace BlendSync
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int CompareVersions(string IniFileVersion, string Productversion)
         {
-            double _IniFileVersion = Convert.ToDouble(IniFileVersion.Replace(".", "").Trim());
-            double _Productversion = Convert.ToDouble(Productversion.Replace(".", "").Trim());
+            Version _IniFileVersion = new Version(IniFileVersion.Trim());
+            Version _Productversion = new Version(Productversion.Trim());
 
             if (_IniFileVersion > _Productversion)
                 return 1;
@@ -316,7 +318,7 @@ namespace BlendSync
                                 objlog.WriteLog(fileversion + "");
 
                                 string SourcePath = fileList[i].FullName;
-                                B_MultiQuery(SourcePath, fileList[i].Name + "");
+                                B_MultiQuery(File.ReadAllText(SourcePath), fileList[i].Name + "");
                             }
                         }
                     }

@@ -33,9 +33,7 @@ namespace BlendSync
                     String Extension = files[i].Extension.ToString();
                     if (Extension == ".txt")
                     {
-                        // The reader opened here is never closed, so the file handle stays open
-                        // until it is collected.
-                        string strQuery = files[i].OpenText().ReadToEnd();
+                        string strQuery = File.ReadAllText(files[i].FullName);
                         if (strQuery.ToString().Trim() != "")
                             B_MultiQuery(strQuery, files[i].Name.ToString());
                     }
@@ -141,10 +139,10 @@ namespace BlendSync
                 DataTable dtx = new DataTable();
                 if (cn.State == ConnectionState.Open) cn.Close();
                 cn.Open();
-                // The split runs on ';' and on "go" followed by whitespace, case-insensitive,
-                // anywhere in the text, so a script is cut into separate commands there; a "go"
-                // ending a word such as "ergo " also splits it.
-                IEnumerable<string> commandTexts = Regex.Split(str, ";|go\\s", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+                // The split runs on ';' and on the word "go" followed by whitespace, case-insensitive,
+                // outside string literals and "--" comments (kept as they are), so a script is cut
+                // into separate commands there.
+                IEnumerable<string> commandTexts = Regex.Replace(str, "('[^']*'|--[^\\r\\n]*)|;|\\bgo\\s", m => m.Groups[1].Success ? m.Value : "\0", RegexOptions.IgnoreCase | RegexOptions.Multiline).Split('\0');
                 foreach (string commandText in commandTexts)
                 {
                     if (commandText.Trim() != "")
@@ -154,13 +152,14 @@ namespace BlendSync
                         string e = "";
                         try
                         {
-                            // Each fragment runs on its own; a failing fragment is caught and the
-                            // rest still run, and its error is kept only in a local, not logged.
+                            // Each fragment runs on its own; a failing fragment is caught and logged,
+                            // and the rest still run.
                             Result = cmd.ExecuteNonQuery();
                         }
                         catch (Exception ex)
                         {
                             e = ex.ToString();
+                            objlog.WriteLog(e);
                         }
                     }
                 }
@@ -260,9 +259,9 @@ namespace BlendSync
                     start.WindowStyle = ProcessWindowStyle.Hidden;
                     //Start the Process
                     pro.StartInfo = start;
-                    // The batch runs without waiting for it to finish, so the copy may still be
-                    // running when the update continues.
+                    // The update waits for the batch to finish, so the copy is done before it goes on.
                     pro.Start();
+                    pro.WaitForExit();
                 }
                 finally
                 {

@@ -48,8 +48,8 @@ namespace BlendSync
             string FS_Path = B_VerUPPath + "BlendSync_V001.ini";
             ObjIni1 = new IniFile(FS_Path);
             // Whichever branch runs, CheckForBlendSyncVersion is called afterwards; an ini file
-            // already in today's folder is reused without a new download.
-            if (File.Exists(FS_Path))
+            // already in today's folder is reused without a new download until its status is complete.
+            if (File.Exists(FS_Path) && ObjIni1.ReadSetting("Blend", "Status", Convert.ToUInt32(200), "0") != "complete")
             {
                 objlog.WriteLog("Blendsync_V001.ini already Exist. At " + FS_Path);
                 CheckForBlendSyncVersion();
@@ -81,7 +81,7 @@ namespace BlendSync
             string FS_Path = B_VerUPPath + @"\BlendSync_P001.ini";
             ObjIni2= new IniFile(FS_Path);
             objlog.WriteLog(" check for BlendSync_P001.ini exist or not");
-            if (File.Exists(FS_Path))
+            if (File.Exists(FS_Path) && ObjIni2.ReadSetting("Main", "Status", Convert.ToUInt32(200), "0") != "complete")
             {
                 objlog.WriteLog("BlendSync_P001.ini is already Exist");
                 CheckForAppExeversion();
@@ -202,12 +202,11 @@ namespace BlendSync
             }
             using (StreamWriter writer = new StreamWriter(Application.StartupPath + "\\batch_a.bat", false, Encoding.GetEncoding("iso-8859-1")))
             {
-                // cd without /d does not change the current drive, so if the startup path is on a
-                // different drive than the shell's, start looks in the wrong folder.
-                writer.WriteLine("echo off \n cd " + Application.StartupPath);
-                // EscapeBatch doubles % and escapes ^ & < > | so a name with those characters
-                // reaches start as literal text instead of being run as batch syntax.
-                writer.WriteLine("start " + EscapeBatch(PR_WithPName) + ".exe");
+                // cd /d changes the drive too, when the startup path is on another one.
+                writer.WriteLine("echo off \n cd /d " + Application.StartupPath);
+                // The quoted name (after start's empty title) stays one argument with its spaces,
+                // and ^ & < > | in it are literal text; % is doubled.
+                writer.WriteLine("start \"\" \"" + PR_WithPName.Replace("%", "%%") + ".exe\"");
                 writer.Close();
                 Process proj = new Process();
                 ProcessStartInfo projStartInfo = new ProcessStartInfo();
@@ -243,7 +242,7 @@ namespace BlendSync
                 // almost at once.
                 writer.WriteLine("ping 127.0.0.1 -n 1 > nul \n "
                                 + "echo off \n "
-                                + "cd " + Path);
+                                + "cd /d " + Path);
                 // Spaces in the connection string, product name and location become #, and | in
                 // the connection string becomes ~, so each value stays one command-line argument;
                 // the receiving side has to map them back. The argument order is fixed by

@@ -42,13 +42,23 @@ namespace BlendSync
 				frmDownload frmDownload = new frmDownload();
 				frmDownload.URl = this.objlk.LK_App;
 				frmDownload.StorePath = this.B_VerUPPath;
-				frmDownload.ShowDialog();
-				this.WriteFileP001("download");
-				this.progressBar1.Value = 40;
-				this.smoothProgressBar1.Value = 40;
-				this.B_MainUpdate(true, MU_ExeVersion);
+				if (frmDownload.ShowDialog() == DialogResult.OK)
+				{
+					this.WriteFileP001("download");
+					this.progressBar1.Value = 40;
+					this.smoothProgressBar1.Value = 40;
+					this.B_MainUpdate(true, MU_ExeVersion);
+				}
+				else if (this.InvokeRequired)
+				{
+					this.Invoke(new MethodInvoker(this.Close));
+				}
+				else
+				{
+					this.Close();
+				}
 			}
-			else if (is_Ans && text == "download")
+			else if (is_Ans && (text == "download" || text == "notupdate"))
 			{
 				this.WindowState = FormWindowState.Normal;
 				this.TopMost = true;
@@ -78,6 +88,7 @@ namespace BlendSync
 							this.Close();
 						}
 						Application.Exit();
+						return;
 					}
 				}
 				catch (Exception ex)

@@ -50,10 +50,16 @@ namespace BlendSync
                         cn.Dispose();
 
                     cn.Open();
-                    cmd.CommandTimeout = 800;
-                    adp.SelectCommand = cmd;
-                    adp.Fill(result);
-                    cn.Dispose();
+                    try
+                    {
+                        cmd.CommandTimeout = 800;
+                        adp.SelectCommand = cmd;
+                        adp.Fill(result);
+                    }
+                    finally
+                    {
+                        cn.Dispose();
+                    }
                 }
             }
             catch (Exception)
@@ -76,9 +82,15 @@ namespace BlendSync
                         cn.Dispose();
 
                     cn.Open();
-                    cmd.CommandTimeout = 800;
-                    result = cmd.ExecuteNonQuery();
-                    cn.Dispose();
+                    try
+                    {
+                        cmd.CommandTimeout = 800;
+                        result = cmd.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        cn.Dispose();
+                    }
                 }
                 return result;
             }
@@ -93,7 +105,7 @@ namespace BlendSync
             string result = "";
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://blendsync-config.example/blendSync/GetCFISI.html");
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://blendsync-config.example/blendSync/GetCFISI.html");
                 request.Method = "GET";
                 request.UserAgent = "Technet";
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();

@@ -21,11 +21,11 @@ namespace BlendSync
             {
                 if (System.IO.File.Exists(Application.StartupPath + "\\batch.bat") == false)
                 {
-                    System.IO.File.Create(Application.StartupPath + "\\batch.bat");
+                    System.IO.File.Create(Application.StartupPath + "\\batch.bat").Close();
                 }
                 if (System.IO.File.Exists(Application.StartupPath + "\\batch_a.bat") == false)
                 {
-                    System.IO.File.Create(Application.StartupPath + "\\batch_a.bat");
+                    System.IO.File.Create(Application.StartupPath + "\\batch_a.bat").Close();
                 }
                 string stpath = Application.StartupPath + "\\" + "CustomView";
                 if (Directory.Exists(stpath) == false)
@@ -34,7 +34,7 @@ namespace BlendSync
                 }
                 if (System.IO.File.Exists(Application.StartupPath + "\\" + "CustomView" + "\\sql_view.txt") == false)
                 {
-                    System.IO.File.Create(Application.StartupPath + "\\" + "CustomView" + "\\sql_view.txt");
+                    System.IO.File.Create(Application.StartupPath + "\\" + "CustomView" + "\\sql_view.txt").Close();
                 }
             }
             catch
@@ -92,8 +92,9 @@ namespace BlendSync
                 this.Text = this.ProductVersion;
                 B_LoadBlend();
             }
-            catch (System.Exception)
+            catch (System.Exception e01)
             {
+                objlog.WriteLog(e01.ToString());
                 Application.Exit();
             }
         }
@@ -125,7 +126,7 @@ namespace BlendSync
                 string webpath1 = stpath + @"\BlendSync_V001.ini";
                 ObjIni1 = new IniFile(@webpath1);
                 string standardpath = objlk.LK_BS_V001;
-                if (System.IO.File.Exists(webpath1) == true)
+                if (System.IO.File.Exists(webpath1) == true && !ObjIni1.ReadSetting("Blend", "Status", 200, "0").Equals("complete", StringComparison.OrdinalIgnoreCase))
                 {
                     objlog.WriteLog("Blendsync_V001.ini already Exist. At " + webpath1);
                     CheckForBlendSyncVersion();
@@ -147,7 +148,7 @@ namespace BlendSync
                 ObjIni2 = new IniFile(@webpath2);
                 string applicationname = objlk.LK_BS_P001;
                 objlog.WriteLog("Check for BlendSync_P001.ini exist or not");
-                if (System.IO.File.Exists(webpath2) == true)
+                if (System.IO.File.Exists(webpath2) == true && !ObjIni2.ReadSetting("Main", "Status", 200, "0").Equals("complete", StringComparison.OrdinalIgnoreCase))
                 {
                     objlog.WriteLog("BlendSync_P001.ini is already Exist");
                     CheckForAppExeversion();

@@ -42,8 +42,7 @@ namespace BlendSync
             string tgl = tanggal.ToString("[dd_MM_yyyy]");
 
             DateTime pukul;
-            // Short time format drops seconds, so {0:T} below prints seconds as zero.
-            pukul = Convert.ToDateTime(DateTime.Now.ToShortTimeString());
+            pukul = DateTime.Now;
             string pkl = "[" + string.Format("{0:T}",pukul) + "]";
 
             tw.WriteLine("{0} {1} {2}", tgl, pkl, logMessage);

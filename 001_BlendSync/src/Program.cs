@@ -14,9 +14,9 @@ namespace BlendSync
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             FormBlendSync _FormBlendSync = new FormBlendSync();
-            // Needs at least seven arguments, because indexes 4 to 6 are read below; exactly four,
-            // five or six arguments throw and nothing opens.
-            if (args.Length > 3)
+            // Needs at least seven arguments, because indexes 4 to 6 are read below; with four,
+            // five or six nothing opens.
+            if (args.Length > 6)
             {
                 // '#' stands in for a space and '~' for '|' so one argument can carry the whole
                 // connection string.

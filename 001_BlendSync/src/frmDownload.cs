@@ -8,7 +8,7 @@ namespace BlendSync
 {
     /// <summary>
     /// Downloads URl into StorePath + "VersionUpdate.zip" with a progress bar once shown, and
-    /// closes when the download ends, saying so when it failed.
+    /// closes when the download ends, with DialogResult OK when it succeeded, saying so when it failed.
     /// </summary>
     public class frmDownload : Form
     {
@@ -65,6 +65,8 @@ namespace BlendSync
 
         protected virtual void Downloaded(string fileName, bool succeeded)
         {
+            if (succeeded)
+                DialogResult = DialogResult.OK;
             Close();
         }
     }
