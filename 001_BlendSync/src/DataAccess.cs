@@ -15,7 +15,7 @@ namespace BlendSync
             this.cmd = new SqlCommand();
             this.adp = new SqlDataAdapter();
         }
-        public void Connction_Conncet(string server, string DB, string Usr, string pwd, bool isMdf,string MDFstr)
+        public void Connection_Connect(string server, string DB, string Usr, string pwd, bool isMdf,string MDFstr)
         {
             try
             {

@@ -239,11 +239,11 @@ namespace BlendSync
                 {
                     string APPBKP=B_Appbkp;
 
-                    string[] _temp = PR_Con.Split('|');
+                    string[] conParts = PR_Con.Split('|');
                     // The connection string is split on '|' and its third part on '\\'; the second
                     // segment of that path names the folder copied from the application location,
                     // so it needs at least one backslash.
-                    string[] path = _temp[2].Split('\\');
+                    string[] path = conParts[2].Split('\\');
 
 
                     // xcopy /E copies subfolders including empty ones, /Y overwrites without

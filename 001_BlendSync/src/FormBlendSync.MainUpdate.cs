@@ -31,12 +31,12 @@ namespace BlendSync
 			frmAlerts.ShowDialog();
 			bool is_Ans = frmAlerts.Is_Ans;
 			this.objlog.WriteLog("User Reply :" + Conversions.ToString(is_Ans));
-			string text = this.ReadFileP001();
-			this.objlog.WriteLog("Read P001Status. Now Status is " + text);
+			string status = this.ReadFileP001();
+			this.objlog.WriteLog("Read P001Status. Now Status is " + status);
 			this.objlog.WriteLog("New version update Userpermission : " + FormBlendSync._AllowNewVersionDownloadStr);
-			if (is_Ans && (text == "start" || text == "complete" || text == "notdownload"))
+			if (is_Ans && (status == "start" || status == "complete" || status == "notdownload"))
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + text);
+				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
 				this.objlog.WriteLog("Downloading is New version");
 				this.B_AddInGrid("Download New Version.");
 				frmDownload frmDownload = new frmDownload();
@@ -58,12 +58,12 @@ namespace BlendSync
 					this.Close();
 				}
 			}
-			else if (is_Ans && (text == "download" || text == "notupdate"))
+			else if (is_Ans && (status == "download" || status == "notupdate"))
 			{
 				this.WindowState = FormWindowState.Normal;
 				this.TopMost = true;
 				this.notifyIcon1.Visible = false;
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + text);
+				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
 				this.objlog.WriteLog("Yes,Want to update.");
 				this.B_AddInGrid("Extract Files New.");
 				this.ExtractRarFile();
@@ -155,9 +155,9 @@ namespace BlendSync
 					this.Close();
 				}
 			}
-			else if ((!is_Ans && text == "start") || (!is_Ans && text == "complete"))
+			else if ((!is_Ans && status == "start") || (!is_Ans && status == "complete"))
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + text);
+				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
 				this.objlog.WriteLog("Not,Want to install/Download NewVersion");
 				this.WriteFileP001("notdownload");
 				this.objlog.WriteLog("Write Status notdownload to P001");
@@ -171,9 +171,9 @@ namespace BlendSync
 					this.Close();
 				}
 			}
-			else if (!is_Ans && text == "download")
+			else if (!is_Ans && status == "download")
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + text);
+				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
 				this.objlog.WriteLog("Not,Want to Update");
 				this.WriteFileP001("notupdate");
 				this.objlog.WriteLog("Write Status notupdate to P001");
@@ -205,8 +205,8 @@ namespace BlendSync
 		{
 			this.objlog.WriteLog(this.objlk.LK_LogFile);
 			IniFile iniFile = new IniFile(Application.StartupPath + "\\Config.ini");
-			string text = iniFile.ReadSetting(this.PR_WithPName, "CPRID", 200u, "0");
-			this.objlog.WriteLog("Write Server Log :" + text);
+			string clientId = iniFile.ReadSetting(this.PR_WithPName, "CPRID", 200u, "0");
+			this.objlog.WriteLog("Write Server Log :" + clientId);
 			if (!File.Exists("http://updates.example/AutoUpdate/UpdateInfo.txt"))
 			{
 				File.Create("http://updates.example/AutoUpdate/UpdateInfo.txt").Close();
@@ -215,7 +215,7 @@ namespace BlendSync
 			{
 				streamWriter.WriteLine();
 				streamWriter.WriteLine(Conversions.ToString("Software Name : " + this.PR_WithPName));
-				streamWriter.WriteLine(Conversions.ToString("Client ID : " + text));
+				streamWriter.WriteLine(Conversions.ToString("Client ID : " + clientId));
 				streamWriter.WriteLine(Conversions.ToString("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt")));
 			}
 		}
@@ -224,8 +224,8 @@ namespace BlendSync
 		{
 			this.objlog.WriteLog(this.objlk.LK_LogFile);
 			IniFile iniFile = new IniFile(Application.StartupPath + "\\Config.ini");
-			string text = iniFile.ReadSetting(this.PR_WithPName, "CPRID", 200u, "0");
-			this.objlog.WriteLog("Write Server Log :" + text);
+			string clientId = iniFile.ReadSetting(this.PR_WithPName, "CPRID", 200u, "0");
+			this.objlog.WriteLog("Write Server Log :" + clientId);
 			if (!File.Exists("http://updates.example/AutoUpdate/UpdateInfo.txt"))
 			{
 				File.Create("http://updates.example/AutoUpdate/UpdateInfo.txt").Close();
@@ -236,7 +236,7 @@ namespace BlendSync
 			{
 				streamWriter.WriteLine();
 				streamWriter.WriteLine(Conversions.ToString("Software Name : " + this.PR_WithPName));
-				streamWriter.WriteLine(Conversions.ToString("Client ID : " + text));
+				streamWriter.WriteLine(Conversions.ToString("Client ID : " + clientId));
 				streamWriter.WriteLine(Conversions.ToString("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt")));
 			}
 		}
@@ -245,34 +245,34 @@ namespace BlendSync
 		{
 			try
 			{
-				string text2 = "";
+				string customerCode = "";
 				DataAccess dataAccess = new DataAccess();
 				if (Conversions.ToString(dataAccess.getdata("SELECT SERVERPROPERTY('MACHINENAME')", this.PR_Con).Rows[0][0]) == Environment.MachineName)
 				{
-					string text3 = dataAccess._GetCFISIValueStr();
-					if (text3.Trim() != "")
+					string historyConnStr = dataAccess._GetCFISIValueStr();
+					if (historyConnStr.Trim() != "")
 					{
 						DataTable data = dataAccess.getdata("select \n stuff((select ','+ isnull(company_name,'') from companymaster  for XML PATH('')),1,1,'')  as company_name,\n stuff((select ','+ isnull(Registration_Address,'')from companymaster  for XML PATH('')),1,1,'')  as Registration_Address ", this.PR_Con);
 						if (data.Rows.Count > 0)
 						{
-							text2 = "";
+							customerCode = "";
 							IniFile iniFile;
 							if (File.Exists(DataAccess.Clientdetail_IniFilePath))
 							{
 								iniFile = new IniFile(DataAccess.Clientdetail_IniFilePath);
-								text2 = iniFile.ReadSetting(this.PR_WithPName, "Clientcode", 65535u, "");
+								customerCode = iniFile.ReadSetting(this.PR_WithPName, "Clientcode", 65535u, "");
 							}
 							SqlConnection sqlConnection = new SqlConnection();
 							try
 							{
-								sqlConnection.ConnectionString = text3;
+								sqlConnection.ConnectionString = historyConnStr;
 								sqlConnection.Open();
 								string cmdText = "insert into SoftwareVersionUpdateHistory (CompanyName,CompanyAddress,ProductName,Customer_Code,Version,VersionUpdateTime,InsertTime,InsertComputerName,Remark)\n values (@CompanyName,@CompanyAddress,@ProductName,@Customer_Code,@Version,getdate(),getdate(),@InsertComputerName,'BlendSync')";
 								SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection);
 								sqlCommand.Parameters.AddWithValue("@CompanyName", Conversions.ToString(data.Rows[0]["company_name"]));
 								sqlCommand.Parameters.AddWithValue("@CompanyAddress", Conversions.ToString(data.Rows[0]["Registration_Address"]));
 								sqlCommand.Parameters.AddWithValue("@ProductName", (object)this.PR_WithPName ?? "");
-								sqlCommand.Parameters.AddWithValue("@Customer_Code", (object)text2 ?? "");
+								sqlCommand.Parameters.AddWithValue("@Customer_Code", (object)customerCode ?? "");
 								sqlCommand.Parameters.AddWithValue("@Version", (object)this.PR_AppVersion ?? "");
 								sqlCommand.Parameters.AddWithValue("@InsertComputerName", Environment.MachineName);
 								sqlCommand.ExecuteNonQuery();

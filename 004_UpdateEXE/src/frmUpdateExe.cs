@@ -271,7 +271,7 @@ namespace UpdateEXE
                     Version currentversion = new Version(localversion.FileVersion.ToString().Trim());
                     Version updateversion = new Version(dtversion.Rows[0]["Version"].ToString().Trim());
 
-                    string strTemp = Path.GetFileNameWithoutExtension(dtversion.Rows[0]["SourcePath"].ToString());
+                    string strFileName = Path.GetFileNameWithoutExtension(dtversion.Rows[0]["SourcePath"].ToString());
 
                     FileInfo fo = new FileInfo(Application.StartupPath + "\\" + strSourceExe);
 
@@ -302,7 +302,7 @@ namespace UpdateEXE
                     }
                     if (currentversion < updateversion || currentfiledatetime < updatefiledatetime)
                     {
-                        ret = CopyFiles(strCopySource, strCopyDestination, strTemp);
+                        ret = CopyFiles(strCopySource, strCopyDestination, strFileName);
                     }
                     else
                     {
@@ -310,12 +310,12 @@ namespace UpdateEXE
                     }
 
                     string strInstallDate = dt.Rows[0]["InstallDate"].ToString();
-                    DateTime instsltionDate = new DateTime(int.Parse(strInstallDate.Split('/')[2])
+                    DateTime installationDate = new DateTime(int.Parse(strInstallDate.Split('/')[2])
                                        , int.Parse(dt.Rows[0]["InstallDate"].ToString().Split('/')[1])
                                        , int.Parse(dt.Rows[0]["InstallDate"].ToString().Split('/')[0]));
 
                     DataTable updatetable = objDBL.ExecuteDataTable("Select * From UpdateMaster UM " +
-                                                                    " Where UM.UpdateDate > '" + instsltionDate.ToString("yyyy/MM/dd") + "' " +
+                                                                    " Where UM.UpdateDate > '" + installationDate.ToString("yyyy/MM/dd") + "' " +
                                                                     " and  UM.UpdateId not in (Select UpdateId From UpdateStatus Where PCId=" + dt.Rows[0]["PCId"].ToString() + ") ");
 
                     if (ret == 1)
@@ -330,14 +330,14 @@ namespace UpdateEXE
                                     == (".rpt").Trim().ToLower())
                                 {
 
-                                    string strTemp1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
+                                    string strFileName1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
 
                                     string strCopySource1 = Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString())
                                                                 + "\\Reports\\"
                                                                 + updatetable.Rows[i]["FileName"].ToString();
                                     string strCopyDestination1 = Application.StartupPath + "\\Reports";
 
-                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strTemp1);
+                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strFileName1);
 
                                     if (ret == 1)
                                     {
@@ -376,14 +376,14 @@ namespace UpdateEXE
                     )
                                 {
 
-                                    string strTemp1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
+                                    string strFileName1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
 
                                     string strCopySource1 = Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString())
                                                                 + "\\Resources\\"
                                                                 + updatetable.Rows[i]["FileName"].ToString();
                                     string strCopyDestination1 = Application.StartupPath + "\\Resources";
 
-                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strTemp1);
+                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strFileName1);
 
                                     if (ret == 1)
                                     {
@@ -402,13 +402,13 @@ namespace UpdateEXE
                                 else
                                 {
 
-                                    string strTemp1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
+                                    string strFileName1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
                                     string strCopySource1 = Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString())
                                                                 + "\\"
                                                                 + updatetable.Rows[i]["FileName"].ToString();
                                     string strCopyDestination1 = Application.StartupPath;
 
-                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strTemp1);
+                                    ret = CopyFiles(strCopySource1, strCopyDestination1, strFileName1);
 
                                     if (ret == 1)
                                     {
