@@ -23,7 +23,7 @@ namespace BlendSync
                 {
                     // Builds SQL authentication from the four parts, e.g. "Data Source=S;Initial
                     // Catalog=D;...User ID=U;Password=P".
-                    DataAccess.Con = string.Concat(new string[] { "Data Source=", server, ";Initial Catalog=", DB, ";Persist Security Info=True;User ID=", Usr, ";Password=", pwd });
+                    DataAccess.Con = "Data Source=" + server + ";Initial Catalog=" + DB + ";Persist Security Info=True;User ID=" + Usr + ";Password=" + pwd;
                     this.cn = new SqlConnection(DataAccess.Con);
                     // ConStats only records that a connection object was built; no open is tried
                     // here.
@@ -110,18 +110,7 @@ namespace BlendSync
         /// </summary>
         public void Gridindex(DataGridView MYgrid, DataGridViewRowPostPaintEventArgs e, Font f)
         {
-            Brush brush = Brushes.Black;
-            Graphics graphics = e.Graphics;
-            int rowIndex = e.RowIndex + 1;
-            string s = rowIndex.ToString();
-            Font font = f;
-            Brush brush2 = brush;
-            Rectangle rowBounds = e.RowBounds;
-            Point location = rowBounds.Location;
-            float x = location.X + 10;
-            rowBounds = e.RowBounds;
-            location = rowBounds.Location;
-            graphics.DrawString(s, font, brush2, x, location.Y + 4);
+            e.Graphics.DrawString((e.RowIndex + 1).ToString(), f, Brushes.Black, e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + 4);
         }
         /// <summary>
         /// Any download failure yields an empty string, so callers must treat "" as "no value"

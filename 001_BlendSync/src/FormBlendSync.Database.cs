@@ -30,12 +30,12 @@ namespace BlendSync
                 FileInfo[] files = di.GetFiles();
                 for (i = 0; i < files.Length; i++)
                 {
-                    String Extension = files[i].Extension.ToString();
+                    String Extension = files[i].Extension;
                     if (Extension == ".txt")
                     {
                         string strQuery = File.ReadAllText(files[i].FullName);
-                        if (strQuery.ToString().Trim() != "")
-                            B_MultiQuery(strQuery, files[i].Name.ToString());
+                        if (strQuery.Trim() != "")
+                            B_MultiQuery(strQuery, files[i].Name);
                     }
                 }
             }
@@ -81,7 +81,7 @@ namespace BlendSync
             DataTable exQuery = new DataTable();
             String FileName = "";
             
-            if (PR_WithPName.ToString().Trim().ToLower() == "genacc")
+            if (PR_WithPName.Trim().ToLower() == "genacc")
             {
    
                 // Only the "genacc" product saves a view; for any other name the table stays empty
@@ -136,7 +136,6 @@ namespace BlendSync
         {
             try
             {
-                DataTable dtx = new DataTable();
                 if (cn.State == ConnectionState.Open) cn.Close();
                 cn.Open();
                 // The split runs on ';' and on the word "go" followed by whitespace, case-insensitive,
@@ -148,18 +147,15 @@ namespace BlendSync
                     if (commandText.Trim() != "")
                     {
                         cmd = new SqlCommand(commandText.Trim(), cn);
-                        int Result = 0;
-                        string e = "";
                         try
                         {
                             // Each fragment runs on its own; a failing fragment is caught and logged,
                             // and the rest still run.
-                            Result = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                         }
                         catch (Exception ex)
                         {
-                            e = ex.ToString();
-                            objlog.WriteLog(e);
+                            objlog.WriteLog(ex.ToString());
                         }
                     }
                 }
@@ -237,8 +233,6 @@ namespace BlendSync
 
                 try
                 {
-                    string APPBKP=B_Appbkp;
-
                     string[] conParts = PR_Con.Split('|');
                     // The connection string is split on '|' and its third part on '\\'; the second
                     // segment of that path names the folder copied from the application location,
@@ -248,7 +242,7 @@ namespace BlendSync
 
                     // xcopy /E copies subfolders including empty ones, /Y overwrites without
                     // asking and /C keeps going after errors.
-                    sw.WriteLine(" cls \n " + " @echo off \n " + " set newline=^& echo. \n " + " ping 127.0.0.1 -n 1 > nul \n" + " echo on \n " + "xcopy \"" +PR_AppLocation + @"\" + path[1] + "\" " + "\"" +APPBKP + "\"" + " /E/Y/C");
+                    sw.WriteLine(" cls \n " + " @echo off \n " + " set newline=^& echo. \n " + " ping 127.0.0.1 -n 1 > nul \n" + " echo on \n " + "xcopy \"" +PR_AppLocation + @"\" + path[1] + "\" " + "\"" + B_Appbkp + "\"" + " /E/Y/C");
                     sw.Close();
 
                     Process pro = new Process();
@@ -272,7 +266,7 @@ namespace BlendSync
             catch (Exception ex)
             {
 
-                objlog.WriteLog(ex.Message.ToString());
+                objlog.WriteLog(ex.Message);
             }
         }
 
@@ -283,18 +277,16 @@ namespace BlendSync
 
             try
             {
-                string db = PR_AppDBName;
                 DataAccess d = new DataAccess();
                 DataTable dt = d.getdata("SELECT DATENAME(dw, GETDATE())", PR_Con);
                 // The weekday name becomes part of the file name, e.g.
                 // "Shop_bkpforUpdate_Monday.BAK", so backups rotate over seven files and WITH INIT
                 // overwrites the one from the same weekday.
-                string backup_file = db + "_bkpforUpdate_" + dt.Rows[0][0].ToString() + ".BAK";
-                string BakPath=B_Appbkp;
-                objlog.WriteLog(BakPath+backup_file);
+                string backup_file = PR_AppDBName + "_bkpforUpdate_" + dt.Rows[0][0].ToString() + ".BAK";
+                objlog.WriteLog(B_Appbkp + backup_file);
                 // The database name escapes ']' and the path escapes quotes so both stay inside
                 // their delimiters.
-                d.insert_update_delete("BACKUP DATABASE [" + (db ?? "").Replace("]", "]]") + "] TO DISK = '" + (BakPath + backup_file).Replace("'", "''") + "' WITH INIT", PR_Con);
+                d.insert_update_delete("BACKUP DATABASE [" + (PR_AppDBName ?? "").Replace("]", "]]") + "] TO DISK = '" + (B_Appbkp + backup_file).Replace("'", "''") + "' WITH INIT", PR_Con);
 
 
 
@@ -302,7 +294,7 @@ namespace BlendSync
             }
             catch (Exception e)
             {
-                objlog.WriteLog(e.Message.ToString());
+                objlog.WriteLog(e.Message);
 
             }
         }

@@ -54,7 +54,7 @@ namespace BlendSync
                                 + PR_AppReDate + " "
                                 + PR_AppLocation.Replace(" ", "#") + " "
                                 + PR_AppDBName + " "
-                                + IS_ForceFull + "");
+                                + IS_ForceFull);
 
                 sw.Flush();
                 sw.Close();
@@ -292,9 +292,8 @@ namespace BlendSync
             DirectoryInfo di = new DirectoryInfo(PATH);
             //Query
             FileInfo[] fileList = di.GetFiles();
-            FileInfo[] arrFI = fileList;
 
-            Array.Sort(arrFI, CompareFiles);
+            Array.Sort(fileList, CompareFiles);
             //End Query
 
             #region Update
@@ -303,14 +302,14 @@ namespace BlendSync
                 for (int i = 0; i < fileList.Length; i++)
                 {
 
-                    string FFile = fileList[i].Extension + "";
+                    string FFile = fileList[i].Extension;
                     if (FFile.Contains(".txt"))
                     {
                         if (fileList[i].Name.IndexOf("Update") != -1)
                         {
-                            string Fname = fileList[i].Name + "";
+                            string Fname = fileList[i].Name;
 
-                            double fileversion = Convert.ToDouble(Fname.Split(' ')[1].Replace(".", "") + "");
+                            double fileversion = Convert.ToDouble(Fname.Split(' ')[1].Replace(".", ""));
                             objlog.WriteLog(Convert.ToDouble(PR_AppVersion.Replace(".", "").Substring(0, 4)) + "  " + fileversion);
 
                             if (Convert.ToDouble(PR_AppVersion.Replace(".", "").Substring(0, 4)) <= fileversion)
@@ -318,7 +317,7 @@ namespace BlendSync
                                 objlog.WriteLog(fileversion + "");
 
                                 string SourcePath = fileList[i].FullName;
-                                B_MultiQuery(File.ReadAllText(SourcePath), fileList[i].Name + "");
+                                B_MultiQuery(File.ReadAllText(SourcePath), fileList[i].Name);
                             }
                         }
                     }
@@ -347,23 +346,19 @@ namespace BlendSync
         {
             try
             {
-                DataTable t_objname = new DataTable();
-                t_objname = getdata("Select 'sp_refreshview '+QUOTENAME(Name,'''') from sysobjects where type='v' order by Name");
+                DataTable t_objname = getdata("Select 'sp_refreshview '+QUOTENAME(Name,'''') from sysobjects where type='v' order by Name");
 
                 for (int i = 0; i < t_objname.Rows.Count; i++)
                 {
                     try
                     {
                         cmd = new SqlCommand(t_objname.Rows[i][0].ToString(), cn);
-                        int rowsrtnrootlist = 0;
-                        string errapplist = "";
                         try
                         {
-                            rowsrtnrootlist = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                         }
-                        catch (Exception ex4)
+                        catch (Exception)
                         {
-                            errapplist = ex4.ToString();
                         }
                     }
                     catch { }

@@ -30,13 +30,13 @@ namespace BlendSync
 			frmAlerts._PR_AppVersion = this.PR_AppVersion;
 			frmAlerts.ShowDialog();
 			bool is_Ans = frmAlerts.Is_Ans;
-			this.objlog.WriteLog("User Reply :" + Conversions.ToString(is_Ans));
+			this.objlog.WriteLog("User Reply :" + is_Ans);
 			string status = this.ReadFileP001();
 			this.objlog.WriteLog("Read P001Status. Now Status is " + status);
 			this.objlog.WriteLog("New version update Userpermission : " + FormBlendSync._AllowNewVersionDownloadStr);
 			if (is_Ans && (status == "start" || status == "complete" || status == "notdownload"))
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
+				this.objlog.WriteLog("User Reply is : " + is_Ans + " and Status is :" + status);
 				this.objlog.WriteLog("Downloading is New version");
 				this.B_AddInGrid("Download New Version.");
 				frmDownload frmDownload = new frmDownload();
@@ -63,7 +63,7 @@ namespace BlendSync
 				this.WindowState = FormWindowState.Normal;
 				this.TopMost = true;
 				this.notifyIcon1.Visible = false;
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
+				this.objlog.WriteLog("User Reply is : " + is_Ans + " and Status is :" + status);
 				this.objlog.WriteLog("Yes,Want to update.");
 				this.B_AddInGrid("Extract Files New.");
 				this.ExtractRarFile();
@@ -91,26 +91,19 @@ namespace BlendSync
 						return;
 					}
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(ex);
-					ProjectData.ClearProjectError();
 				}
 				this.B_AddInGrid(this.PR_WithPName);
 				try
 				{
-					Process[] processesByName = Process.GetProcessesByName(this.PR_WithPName);
-					Process[] array = processesByName;
-					for (int i = 0; i < array.Length; i++)
+					foreach (Process process in Process.GetProcessesByName(this.PR_WithPName))
 					{
-						Process process = array[i];
 						process.Kill();
 					}
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(ex);
-					ProjectData.ClearProjectError();
 				}
 				this.progressBar1.Value = 55;
 				this.smoothProgressBar1.Value = 55;
@@ -157,7 +150,7 @@ namespace BlendSync
 			}
 			else if ((!is_Ans && status == "start") || (!is_Ans && status == "complete"))
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
+				this.objlog.WriteLog("User Reply is : " + is_Ans + " and Status is :" + status);
 				this.objlog.WriteLog("Not,Want to install/Download NewVersion");
 				this.WriteFileP001("notdownload");
 				this.objlog.WriteLog("Write Status notdownload to P001");
@@ -173,7 +166,7 @@ namespace BlendSync
 			}
 			else if (!is_Ans && status == "download")
 			{
-				this.objlog.WriteLog("User Reply is : " + Conversions.ToString(is_Ans) + " and Status is :" + status);
+				this.objlog.WriteLog("User Reply is : " + is_Ans + " and Status is :" + status);
 				this.objlog.WriteLog("Not,Want to Update");
 				this.WriteFileP001("notupdate");
 				this.objlog.WriteLog("Write Status notupdate to P001");
@@ -214,9 +207,9 @@ namespace BlendSync
 			using (StreamWriter streamWriter = new StreamWriter("http://updates.example/AutoUpdate/UpdateInfo.txt", true))
 			{
 				streamWriter.WriteLine();
-				streamWriter.WriteLine(Conversions.ToString("Software Name : " + this.PR_WithPName));
-				streamWriter.WriteLine(Conversions.ToString("Client ID : " + clientId));
-				streamWriter.WriteLine(Conversions.ToString("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt")));
+				streamWriter.WriteLine("Software Name : " + this.PR_WithPName);
+				streamWriter.WriteLine("Client ID : " + clientId);
+				streamWriter.WriteLine("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt"));
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -235,9 +228,9 @@ namespace BlendSync
 			using (StreamWriter streamWriter = new StreamWriter("http://updates.example/AutoUpdate/UpdateInfo.txt", true))
 			{
 				streamWriter.WriteLine();
-				streamWriter.WriteLine(Conversions.ToString("Software Name : " + this.PR_WithPName));
-				streamWriter.WriteLine(Conversions.ToString("Client ID : " + clientId));
-				streamWriter.WriteLine(Conversions.ToString("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt")));
+				streamWriter.WriteLine("Software Name : " + this.PR_WithPName);
+				streamWriter.WriteLine("Client ID : " + clientId);
+				streamWriter.WriteLine("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt"));
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -255,7 +248,6 @@ namespace BlendSync
 						DataTable data = dataAccess.getdata("select \n stuff((select ','+ isnull(company_name,'') from companymaster  for XML PATH('')),1,1,'')  as company_name,\n stuff((select ','+ isnull(Registration_Address,'')from companymaster  for XML PATH('')),1,1,'')  as Registration_Address ", this.PR_Con);
 						if (data.Rows.Count > 0)
 						{
-							customerCode = "";
 							IniFile iniFile;
 							if (File.Exists(DataAccess.Clientdetail_IniFilePath))
 							{
@@ -271,9 +263,9 @@ namespace BlendSync
 								SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection);
 								sqlCommand.Parameters.AddWithValue("@CompanyName", Conversions.ToString(data.Rows[0]["company_name"]));
 								sqlCommand.Parameters.AddWithValue("@CompanyAddress", Conversions.ToString(data.Rows[0]["Registration_Address"]));
-								sqlCommand.Parameters.AddWithValue("@ProductName", (object)this.PR_WithPName ?? "");
-								sqlCommand.Parameters.AddWithValue("@Customer_Code", (object)customerCode ?? "");
-								sqlCommand.Parameters.AddWithValue("@Version", (object)this.PR_AppVersion ?? "");
+								sqlCommand.Parameters.AddWithValue("@ProductName", this.PR_WithPName ?? "");
+								sqlCommand.Parameters.AddWithValue("@Customer_Code", customerCode ?? "");
+								sqlCommand.Parameters.AddWithValue("@Version", this.PR_AppVersion ?? "");
 								sqlCommand.Parameters.AddWithValue("@InsertComputerName", Environment.MachineName);
 								sqlCommand.ExecuteNonQuery();
 							}
@@ -288,10 +280,8 @@ namespace BlendSync
 					}
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(ex);
-				ProjectData.ClearProjectError();
 			}
 		}
 		[DebuggerNonUserCode]

@@ -26,10 +26,10 @@ namespace BlendSync
             // The backup path flattens the startup path so each install location gets its own
             // folder: with the date 20240305, "C:\Program Files\App" gives
             // "<drive>\BlendTemp\<name>\20240305\VerBkp\C_Program_Files_App\".
-            B_Appbkp = P_VersionBackup= B_Drive + "\\BlendTemp\\" + PR_WithPName + "\\" + Convert.ToDateTime(DateTime.Now).ToString("yyyyMMdd") +"\\VerBkp\\"+ Application.StartupPath.Replace(":", "").Replace("\\", "_").Trim().Replace(" ", "_") + "\\";
+            B_Appbkp = P_VersionBackup= B_Drive + "\\BlendTemp\\" + PR_WithPName + "\\" + DateTime.Now.ToString("yyyyMMdd") +"\\VerBkp\\"+ Application.StartupPath.Replace(":", "").Replace("\\", "_").Trim().Replace(" ", "_") + "\\";
             // The update folder has the same dated parent as the backup, so a run on a later day
             // starts with an empty folder and downloads the settings files again.
-            B_VerUPPath = B_Drive + "\\BlendTemp\\" + PR_WithPName + "\\" + Convert.ToDateTime(DateTime.Now).ToString("yyyyMMdd") + "\\VerUpdate\\";
+            B_VerUPPath = B_Drive + "\\BlendTemp\\" + PR_WithPName + "\\" + DateTime.Now.ToString("yyyyMMdd") + "\\VerUpdate\\";
             objlog.WriteLog("Create Folder :" + B_Appbkp);
             objlog.WriteLog("Create Folder :" + B_VerUPPath);
             Directory.CreateDirectory(B_Appbkp);
@@ -49,12 +49,12 @@ namespace BlendSync
             ObjIni1 = new IniFile(FS_Path);
             // Whichever branch runs, CheckForBlendSyncVersion is called afterwards; an ini file
             // already in today's folder is reused without a new download until its status is complete.
-            if (File.Exists(FS_Path) && ObjIni1.ReadSetting("Blend", "Status", Convert.ToUInt32(200), "0") != "complete")
+            if (File.Exists(FS_Path) && ObjIni1.ReadSetting("Blend", "Status", 200, "0") != "complete")
             {
                 objlog.WriteLog("Blendsync_V001.ini already Exist. At " + FS_Path);
                 CheckForBlendSyncVersion();
             }
-            else if (ObjIni1.ReadSetting("Blend", "Status", Convert.ToUInt32(200), "0") == "complete") 
+            else if (ObjIni1.ReadSetting("Blend", "Status", 200, "0") == "complete") 
             {
                 objlog.WriteLog("Blendsync_V001.ini already Exist.But Status is Complete");
                 DownloadFile(objlk.LK_BS_V001, FS_Path);
@@ -81,12 +81,12 @@ namespace BlendSync
             string FS_Path = B_VerUPPath + @"\BlendSync_P001.ini";
             ObjIni2= new IniFile(FS_Path);
             objlog.WriteLog(" check for BlendSync_P001.ini exist or not");
-            if (File.Exists(FS_Path) && ObjIni2.ReadSetting("Main", "Status", Convert.ToUInt32(200), "0") != "complete")
+            if (File.Exists(FS_Path) && ObjIni2.ReadSetting("Main", "Status", 200, "0") != "complete")
             {
                 objlog.WriteLog("BlendSync_P001.ini is already Exist");
                 CheckForAppExeversion();
             }
-            else if (ObjIni2.ReadSetting("Main", "Status", Convert.ToUInt32(200), "0") == "complete")
+            else if (ObjIni2.ReadSetting("Main", "Status", 200, "0") == "complete")
             {
                 objlog.WriteLog("BlendSync_P001.ini is already Exist and status is : complete");
                 DownloadFile(objlk.LK_BS_P001, FS_Path);

@@ -107,9 +107,7 @@ namespace BlendSync
                 progressBar1.Minimum = 0;
                 progressBar1.Maximum = 100;
                 string stpath = Application.StartupPath;
-                string P_Appbkp = Application.StartupPath;
-                string[] sa001 = P_Appbkp.Split('\\');
-                B_Drive = sa001[0];
+                B_Drive = stpath.Split('\\')[0];
                 objlog.WriteLog("Create Folder VersionBackup.");
                 B_AddInGrid("Extract Files.");
                 DateTime Dt = DateTime.Now;
@@ -124,7 +122,7 @@ namespace BlendSync
                 B_AddInGrid("BlendSync Settings.");
                 objlog.WriteLog("Check For BlendSync_V001.ini");
                 string webpath1 = stpath + @"\BlendSync_V001.ini";
-                ObjIni1 = new IniFile(@webpath1);
+                ObjIni1 = new IniFile(webpath1);
                 string standardpath = objlk.LK_BS_V001;
                 if (System.IO.File.Exists(webpath1) == true && !ObjIni1.ReadSetting("Blend", "Status", 200, "0").Equals("complete", StringComparison.OrdinalIgnoreCase))
                 {
@@ -145,7 +143,7 @@ namespace BlendSync
                 }
                 B_AddInGrid("Read Files.");
                 string webpath2 = stpath + @"\BlendSync_P001.ini";
-                ObjIni2 = new IniFile(@webpath2);
+                ObjIni2 = new IniFile(webpath2);
                 string applicationname = objlk.LK_BS_P001;
                 objlog.WriteLog("Check for BlendSync_P001.ini exist or not");
                 if (System.IO.File.Exists(webpath2) == true && !ObjIni2.ReadSetting("Main", "Status", 200, "0").Equals("complete", StringComparison.OrdinalIgnoreCase))
@@ -229,7 +227,7 @@ namespace BlendSync
             if (P001Status.Trim().Equals("start", StringComparison.OrdinalIgnoreCase) || P001Status.Trim().Equals("complete", StringComparison.OrdinalIgnoreCase) || P001Status.Trim().Equals("notdownload", StringComparison.OrdinalIgnoreCase))
             {
                 int i = 1;
-                if (IS_ForceFull == null || IS_ForceFull == "" || (IS_ForceFull.Trim() + "").Equals("n", StringComparison.OrdinalIgnoreCase))
+                if (IS_ForceFull == null || IS_ForceFull == "" || IS_ForceFull.Trim().Equals("n", StringComparison.OrdinalIgnoreCase))
                 {
                     i = CompareVersions(P001Version, CurrentVersion);
                     objlog.WriteLog("Compare versions");
@@ -274,7 +272,7 @@ namespace BlendSync
                     }
                     catch (Exception e1)
                     {
-                        objlog.WriteLog(e1.Message.ToString());
+                        objlog.WriteLog(e1.Message);
                     }
                 }
                 else
@@ -302,26 +300,26 @@ namespace BlendSync
         }
         public void WriteFileP001(string str)
         {
-            ObjIni2 = new IniFile(@B_VerUPPath + @"\BlendSync_P001.ini");
+            ObjIni2 = new IniFile(B_VerUPPath + @"\BlendSync_P001.ini");
             ObjIni2.WriteSetting("Main", "Status", str);
             objlog.WriteLog("Write P001Status :" + str);
 
         }
         public void WriteFileV001(string str)
         {
-            ObjIni1 = new IniFile(@B_VerUPPath + @"\BlendSync_V001.ini");
+            ObjIni1 = new IniFile(B_VerUPPath + @"\BlendSync_V001.ini");
             ObjIni1.WriteSetting("Blend", "Status", str);
             objlog.WriteLog("Write V001Status :" + str);
 
         }
         public string ReadFileP001()
         {
-            ObjIni2 = new IniFile(@B_VerUPPath + @"\BlendSync_P001.ini");
+            ObjIni2 = new IniFile(B_VerUPPath + @"\BlendSync_P001.ini");
             return ObjIni2.ReadSetting("Main", "Status", 200, "0");
         }
         public string ReadFileV001()
         {
-            ObjIni1 = new IniFile(@B_VerUPPath + @"\BlendSync_V001.ini");
+            ObjIni1 = new IniFile(B_VerUPPath + @"\BlendSync_V001.ini");
             return ObjIni1.ReadSetting("Blend", "Status", 200, "0");
         }
 

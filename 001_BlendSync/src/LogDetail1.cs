@@ -25,7 +25,7 @@ namespace BlendSync
         {
             try
             {
-                using (StreamWriter w = File.AppendText(@location))
+                using (StreamWriter w = File.AppendText(location))
                     Log(logMessage, w);
             }
             catch (System.IO.IOException)
