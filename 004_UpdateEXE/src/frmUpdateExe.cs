@@ -141,7 +141,6 @@ namespace UpdateEXE
             FileInfo[] files = dir.GetFiles();
             foreach (FileInfo file in files)
             {
-                string temppath = Path.Combine(destDirName, file.Name);
                 if (file.Name.ToLower().Contains("batch")
                     || file.Name.ToLower().Contains("dbl")
                     || file.Name.ToLower().Contains("updateexe")
@@ -194,9 +193,6 @@ namespace UpdateEXE
                 if (Directory.Exists(destinationPath))
                 {
                     btnFinish.Enabled = false;
-                    string ext = "";
-
-                    ext = Path.GetExtension(sourcePath);
 
                     DirectoryCopy(strPath, destinationPath, true);
 
@@ -223,7 +219,6 @@ namespace UpdateEXE
             bool cancelFlag = false;             
             using (FileStream source = new FileStream(SourceFilePath, FileMode.Open, FileAccess.Read))
             {
-                long fileLength = source.Length;
                 pbCopy.Maximum = Convert.ToInt32(source.Length);
                 pbCopy.Minimum = 0;
                 using (FileStream dest = new FileStream(DestFilePath, FileMode.Create, FileAccess.Write))
@@ -233,7 +228,6 @@ namespace UpdateEXE
                     while ((currentBlockSize = source.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         totalBytes += currentBlockSize;
-                        double persent = (double)(fileLength * 100) / totalBytes;
                         pbCopy.Value = Convert.ToInt32(totalBytes);
                         dest.Write(buffer, 0, currentBlockSize);
                         cancelFlag = false;
@@ -255,7 +249,7 @@ namespace UpdateEXE
 
                 int ret = 0;
 
-                string strUserName = WindowsIdentity.GetCurrent().Name.ToString();
+                string strUserName = WindowsIdentity.GetCurrent().Name;
 
                 DataTable dt = objDBL.ExecuteDataTable("Select PCId,PCName,Convert(varchar,InstallDate,103) InstallDate,ExeVersion From PCMaster Where PCName='" + strUserName.Replace("'", "''") + "'");
 
@@ -268,7 +262,7 @@ namespace UpdateEXE
                 {
                     FileVersionInfo localversion = FileVersionInfo.GetVersionInfo(Application.StartupPath + "\\" + strSourceExe);
 
-                    Version currentversion = new Version(localversion.FileVersion.ToString().Trim());
+                    Version currentversion = new Version(localversion.FileVersion.Trim());
                     Version updateversion = new Version(dtversion.Rows[0]["Version"].ToString().Trim());
 
                     string strFileName = Path.GetFileNameWithoutExtension(dtversion.Rows[0]["SourcePath"].ToString());
@@ -288,8 +282,8 @@ namespace UpdateEXE
                     try
                     {
                         versionExe = FileVersionInfo.GetVersionInfo(Path.GetDirectoryName(dtversion.Rows[0]["SourcePath"].ToString()) + "\\" + ProductName + ".exe");
-                        updateExeversion = new Version(versionExe.FileVersion.ToString().Trim());
-                        currentExeversion = new Version(ProductVersion.ToString().Trim());
+                        updateExeversion = new Version(versionExe.FileVersion.Trim());
+                        currentExeversion = new Version(ProductVersion.Trim());
                     }
                     catch
                     {
@@ -327,7 +321,7 @@ namespace UpdateEXE
                                 string file_ext = Path.GetExtension(updatetable.Rows[i]["FileName"].ToString());
 
                                 if (file_ext.Trim().ToLower()
-                                    == (".rpt").Trim().ToLower())
+                                    == ".rpt")
                                 {
 
                                     string strFileName1 = Path.GetFileNameWithoutExtension(updatetable.Rows[i]["FileName"].ToString());
@@ -354,25 +348,25 @@ namespace UpdateEXE
                                     }
                                 }
                                 else if (file_ext.Trim().ToLower()
-                                            == (".jpeg").Trim().ToLower()
+                                            == ".jpeg"
                                             || file_ext.Trim().ToLower()
-                                            == (".jpg").Trim().ToLower()
+                                            == ".jpg"
                                             || file_ext.Trim().ToLower()
-                                            == (".jpe").Trim().ToLower()
+                                            == ".jpe"
                                             || file_ext.Trim().ToLower()
-                                            == (".gif").Trim().ToLower()
+                                            == ".gif"
                                             || file_ext.Trim().ToLower()
-                                            == (".png").Trim().ToLower()
+                                            == ".png"
                                             || file_ext.Trim().ToLower()
-                                            == (".tif").Trim().ToLower()
+                                            == ".tif"
                                             || file_ext.Trim().ToLower()
-                                            == (".tiff").Trim().ToLower()
+                                            == ".tiff"
                                             || file_ext.Trim().ToLower()
-                                            == (".bmp").Trim().ToLower()
+                                            == ".bmp"
                                             || file_ext.Trim().ToLower()
-                                            == (".rle").Trim().ToLower()
+                                            == ".rle"
                                             || file_ext.Trim().ToLower()
-                                            == (".dib").Trim().ToLower()
+                                            == ".dib"
                     )
                                 {
 
