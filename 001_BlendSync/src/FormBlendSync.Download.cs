@@ -5,7 +5,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Diagnostics;
 using System.Net;
-using System.Runtime.CompilerServices;
 using MgtLog;
 using System.Data.SqlClient;
 
@@ -14,7 +13,6 @@ namespace BlendSync
     public partial class FormBlendSync : Form
     {
         #region replace BlendSyncExe
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReplaceBlendSyncExe()
         {
             objlog.WriteLog("Start Replace BlenSync.exe for that Check File c_blend.bat.");
@@ -92,7 +90,6 @@ namespace BlendSync
         /// </summary>
         /// <param name="Addressurl">Url Path for Download file </param>
         /// <param name="Filename">File Name for Save as</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DownloadFile(string Addressurl, string Filename)
         {
             try
@@ -141,7 +138,6 @@ namespace BlendSync
         /// <returns> 1 is IniFile higher, 
         ///          -1 File Exe higher, 
         ///           0 Equal version</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int CompareVersions(string IniFileVersion, string Productversion)
         {
             Version _IniFileVersion = new Version(IniFileVersion.Trim());
@@ -157,7 +153,6 @@ namespace BlendSync
         /// <summary>
         /// Compare Date For version update
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int CompareVersionsDate(string IniFileVersionDate, string ProductversionDate)
         {
             double _IniFileVersionDate = Convert.ToDouble(IniFileVersionDate);
@@ -174,7 +169,6 @@ namespace BlendSync
 
         #region Form control
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormBlendSync_Resize(object sender, EventArgs e)
         {
             try
@@ -189,12 +183,10 @@ namespace BlendSync
         }
 
         //Notify Icon
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void notifyIcon1_MouseDoubleClick(object sender, MouseEventArgs e)
         {            
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void notifyIcon1_DoubleClick(object sender, EventArgs e)
         {
             this.Show();
@@ -208,7 +200,6 @@ namespace BlendSync
         /// <summary>
         /// Unzip File B_VerUPPath\VersionUpdate.zip -> B_VerUPPath directory
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExtractRarFile()
         {
             try
@@ -241,7 +232,6 @@ namespace BlendSync
         }
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button1_Click(object sender, EventArgs e)
         {
             if (this.InvokeRequired)
@@ -250,20 +240,17 @@ namespace BlendSync
                 this.Close();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button1_MouseHover(object sender, EventArgs e)
         {
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button1_Enter(object sender, EventArgs e)
         {
             Button btn = sender as Button;
             btn.FlatAppearance.BorderSize = 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button1_Leave(object sender, EventArgs e)
         {
             Button btn = sender as Button;
@@ -271,7 +258,6 @@ namespace BlendSync
         }
 
         #region B_UpDateDatabase procedure Backup Function and Proceder(this.DataSource) ,for updatedatabase
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void B_UpDateDatabase()
         {
             #region query
@@ -341,7 +327,6 @@ namespace BlendSync
         }
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void refreshview()
         {
             try

@@ -4,13 +4,11 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 namespace BlendSync
 {
 	public partial class FormBlendSync : Form
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void B_MainUpdate(bool MU_Update, string MU_ExeVersion)
 		{
 			frmAlerts frmAlerts = new frmAlerts();
@@ -193,7 +191,6 @@ namespace BlendSync
 				}
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WriteFileServ()
 		{
 			this.objlog.WriteLog(this.objlk.LK_LogFile);
@@ -212,7 +209,6 @@ namespace BlendSync
 				streamWriter.WriteLine("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt"));
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WriteFileServ_Insrt()
 		{
 			this.objlog.WriteLog(this.objlk.LK_LogFile);
@@ -233,7 +229,6 @@ namespace BlendSync
 				streamWriter.WriteLine("Update Date Time : " + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt"));
 			}
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void VersionUpdateHistory_Insert()
 		{
 			try
@@ -285,7 +280,6 @@ namespace BlendSync
 			}
 		}
 		[DebuggerNonUserCode]
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void Dispose(bool disposing)
 		{
 			try
