@@ -24,7 +24,7 @@ namespace UpdateEXE
 
         private void frmUpdateExe_Load(object sender, EventArgs e)
         {
-            bool chkRow=false;
+            bool connStateFound=false;
             XmlDocument doc = new XmlDocument();
             doc.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 
@@ -56,12 +56,12 @@ namespace UpdateEXE
                             }
                             else if (node.Attributes[0].Value == "connstate")
                             {
-                                chkRow = true;
+                                connStateFound = true;
                             }
                         }
                         catch { }
                     }
-                    if (!chkRow)
+                    if (!connStateFound)
                     {
                         XmlElement dataElement = doc.CreateElement("add");
                         dataElement.SetAttribute("key", "connstate");
