@@ -338,13 +338,7 @@ namespace BlendSync
                     try
                     {
                         cmd = new SqlCommand(t_objname.Rows[i][0].ToString(), cn);
-                        try
-                        {
-                            cmd.ExecuteNonQuery();
-                        }
-                        catch (Exception)
-                        {
-                        }
+                        cmd.ExecuteNonQuery();
                     }
                     catch { }
                 }

@@ -90,8 +90,7 @@ namespace BlendSync
                     StreamReader reader = new StreamReader(response.GetResponseStream());
                     result = reader.ReadToEnd();
                     reader.Dispose();
-                    string[] array = result.Split('\r');
-                    return array[0].Trim();
+                    return result.Split('\r')[0].Trim();
                 }
                 return "Error";
             }
